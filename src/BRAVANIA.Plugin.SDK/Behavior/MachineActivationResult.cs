@@ -1,0 +1,8 @@
+namespace BRAVANIA.Plugin.SDK.Behavior;
+
+
+public sealed record MachineActivationResult(
+    bool Success,
+    MachineActivationRecord? Activation,
+    IReadOnlyList<string> Errors
+);

@@ -1,0 +1,8 @@
+namespace BRAVANIA.Equipment.Diagnostics;
+
+public enum StateMachineLintSeverity
+{
+    Info,
+    Warning,
+    Error
+}
