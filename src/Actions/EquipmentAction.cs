@@ -1,6 +1,4 @@
 using System;
-using BRAVANIA.Foundation.Flow;
-using BRAVANIA.Foundation.Station;
 
 namespace BRAVANIA.Equipment.Actions;
 

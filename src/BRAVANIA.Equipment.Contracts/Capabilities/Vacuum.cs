@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BRAVANIA.Foundation.Abstractions.ValueObjects;
 
 namespace BRAVANIA.Equipment.Capabilities;
 

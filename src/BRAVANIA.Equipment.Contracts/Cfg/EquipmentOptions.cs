@@ -1,10 +1,7 @@
 using BRAVANIA.Core.Hardware;
 using BRAVANIA.Core.Cfg;
-using BRAVANIA.Equipment.Alarms;
 using BRAVANIA.Equipment.Capabilities;
 using BRAVANIA.Equipment.Parts;
-using BRAVANIA.Equipment.PortActions;
-using BRAVANIA.Equipment.Runtime;
 using BRAVANIA.Equipment.States;
 using BRAVANIA.Plugin.SDK;
 using BRAVANIA.Plugin.SDK.Behavior;
@@ -61,6 +58,8 @@ public sealed class ModuleOptions
     public List<PartDecl> Parts { get; set; } = [];
 
     public List<HardwareResourceRef> HardwareResources { get; set; } = [];
+
+    public List<ComponentOptions> Components { get; set; } = [];
 }
 
 public sealed class StationOptions

@@ -4,27 +4,6 @@ using BRAVANIA.Equipment.States;
 namespace BRAVANIA.Equipment.Operation;
 
 /// <summary>
-/// Equipment-internal operation source.
-/// </summary>
-public enum EquipmentOperationSource
-{
-    /// <summary>Local HMI command (GUI).</summary>
-    LocalHmi = 0,
-    /// <summary>Recipe execution command.</summary>
-    RecipeExecution = 1,
-    /// <summary>SSL command.</summary>
-    Ssl = 2,
-    /// <summary>Jog command.</summary>
-    Jog = 3,
-    /// <summary>Management-tier via GEM authority.</summary>
-    GemAuthority = 4,
-    /// <summary>Safety event (for diagnostics or specific lock logic).</summary>
-    SafetyEvent = 5,
-    /// <summary>System automatic operation.</summary>
-    SystemAutomation = 6
-}
-
-/// <summary>
 /// Shared policy data of an equipment operation: command source, equipment state,
 /// operation mode, control authority, user and blocking flags.
 /// Handed to <see cref="IEquipmentOperationGuard.EnterAsync"/> as part of
@@ -60,19 +39,6 @@ public interface IOperationContextFactory
 }
 
 /// <summary>
-/// Identifies which side initiated the command (e.g., local UI input vs GEM host command).
-/// </summary>
-public enum CommandSource
-{
-    /// <summary>Local operator input.</summary>
-    Hmi,
-    /// <summary>GEM remote command.</summary>
-    Gem,
-    /// <summary>Internal service call.</summary>
-    System
-}
-
-/// <summary>
 /// Equipment operation mode. Distinguishes local manual operation from production execution.
 /// </summary>
 public enum OperationMode
@@ -83,5 +49,7 @@ public enum OperationMode
     Production,
     Archive,
     GoldenTest,
-    Debug
+    Debug,
+    Maintenance,
+    Engineering
 }

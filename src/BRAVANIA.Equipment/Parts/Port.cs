@@ -1,3 +1,4 @@
+using BRAVANIA.Core.Hardware;
 using BRAVANIA.Equipment.Cfg;
 using BRAVANIA.Motion.Abstractions;
 
@@ -89,13 +90,13 @@ public sealed class Port<TKind> : IPortAccess, ISlotAccess where TKind : IEndpoi
 
     void IPortAccess.MarkUnbound(string reason) => MarkUnbound(reason);
 
-    HardwareResourceKind ISlotAccess.Kind => typeof(TKind) switch
+    HardwareResourceKeyKind ISlotAccess.Kind => typeof(TKind) switch
     {
-        var type when type == typeof(Do) => HardwareResourceKind.Do,
-        var type when type == typeof(Di) => HardwareResourceKind.Di,
-        var type when type == typeof(Ai) => HardwareResourceKind.Ai,
-        var type when type == typeof(Ao) => HardwareResourceKind.Ao,
-        _ => HardwareResourceKind.Di,
+        var type when type == typeof(Do) => HardwareResourceKeyKind.DigitalOutput,
+        var type when type == typeof(Di) => HardwareResourceKeyKind.DigitalInput,
+        var type when type == typeof(Ai) => HardwareResourceKeyKind.AnalogInput,
+        var type when type == typeof(Ao) => HardwareResourceKeyKind.AnalogOutput,
+        _ => HardwareResourceKeyKind.DigitalInput,
     };
 
     void ISlotAccess.MarkUnbound(string reason) => MarkUnbound(reason);

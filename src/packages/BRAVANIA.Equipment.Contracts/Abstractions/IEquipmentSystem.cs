@@ -1,10 +1,11 @@
 using BRAVANIA.Core.Models;
+using BRAVANIA.Equipment.Operation;
 using BRAVANIA.Equipment.Parts;
 using BRAVANIA.Equipment.States;
 
 namespace BRAVANIA.Equipment.Abstractions;
 
-public interface IEquipmentSystem : IDisposable
+public interface IEquipmentSystem : IDisposable, IEquipmentOperationManager
 {
     bool IsInitialized { get; }
     bool IsHealthy { get; }
@@ -33,4 +34,7 @@ public interface IEquipmentSystem : IDisposable
     void ReportFault(string stationKey, AbortReason reason);
     void ReportEmergencyStop(string? stationKey = null);
     Task ApplySafetyViolationAsync(SafetyCheckResult result, CancellationToken ct = default);
+
+    OperationHandle BeginOperation(EquipmentOperationSource owner, string scope);
+    void EndOperation(OperationHandle handle);
 }

@@ -1,4 +1,3 @@
-using BRAVANIA.Core.Units;
 using BRAVANIA.Equipment.Actions;
 using BRAVANIA.Equipment.Parts;
 using BRAVANIA.Motion.Abstractions;

@@ -1,5 +1,4 @@
 using BRAVANIA.Core.Models;
-using BRAVANIA.Core.Units;
 using BRAVANIA.Equipment.Actions;
 using BRAVANIA.Equipment.Parts;
 

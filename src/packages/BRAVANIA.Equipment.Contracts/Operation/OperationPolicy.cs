@@ -6,7 +6,10 @@ public enum CommandSource
     RemoteApi,
     SecsGem,
     Script,
-    System
+    System,
+    HardwareInput,
+    WebApi,
+    GrpcApi
 }
 
 public enum ControlMode
@@ -39,5 +42,6 @@ public enum OperationCommand
     RunSoftwareShutdown,
     RunSoftwareStartup,
     ApplyFlowProject,
-    RunStationAction
+    RunStationAction,
+    RunFlowAt
 }

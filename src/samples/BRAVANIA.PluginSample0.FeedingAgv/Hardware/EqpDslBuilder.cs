@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using BRAVANIA.Core.Hardware;
 using BRAVANIA.Equipment.Cfg;
 using BRAVANIA.Equipment.Parts;
 
@@ -139,14 +140,14 @@ public sealed class ModuleDslBuilder
         return this;
     }
 
-    private sealed class HardwareResourceRefComparer : IEqualityComparer<(HardwareResourceKind Kind, string Key)>
+    private sealed class HardwareResourceRefComparer : IEqualityComparer<(HardwareResourceKeyKind Kind, string Key)>
     {
         public static HardwareResourceRefComparer Instance { get; } = new();
 
-        public bool Equals((HardwareResourceKind Kind, string Key) x, (HardwareResourceKind Kind, string Key) y)
+        public bool Equals((HardwareResourceKeyKind Kind, string Key) x, (HardwareResourceKeyKind Kind, string Key) y)
             => x.Kind == y.Kind && string.Equals(x.Key, y.Key, StringComparison.OrdinalIgnoreCase);
 
-        public int GetHashCode((HardwareResourceKind Kind, string Key) obj)
+        public int GetHashCode((HardwareResourceKeyKind Kind, string Key) obj)
             => HashCode.Combine(obj.Kind, StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Key));
     }
 }

@@ -1,0 +1,2 @@
+// EquipmentOperation, StationActionImplementations and the part catalog hold process-wide state.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
