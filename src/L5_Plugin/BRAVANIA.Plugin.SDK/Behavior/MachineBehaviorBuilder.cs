@@ -9,7 +9,7 @@ namespace BRAVANIA.Plugin.SDK.Behavior;
 /// <summary>
 /// 完整 <see cref="IMachineBehaviorBuilder"/> 实现，产出 <see cref="MachineBehaviorModel"/>。
 /// </summary>
-internal sealed class MachineBehaviorBuilder : IMachineBehaviorBuilder
+public sealed class MachineBehaviorBuilder : IMachineBehaviorBuilder
 {
     private readonly NodeBehaviorBuilder _equipment = new();
     private readonly Dictionary<string, NodeBehaviorBuilder> _stations = new(StringComparer.Ordinal);

@@ -85,6 +85,15 @@ public sealed class ModuleDslBuilder
         return this;
     }
 
+    /// <summary>声明一个硬件组件；type 取 <see cref="EqpComponentTypes"/> 中的组件类型键。</summary>
+    public ModuleDslBuilder Component(string name, string type, Action<ComponentDslBuilder>? configure = null)
+    {
+        var component = new ComponentOptions { Name = name, Type = type };
+        configure?.Invoke(new ComponentDslBuilder(component));
+        _module.Components.Add(component);
+        return this;
+    }
+
     /// <summary>按点分路径声明一个子部件，例如 path "bumper.slide.up" 将 up 挂到 slide 之下。</summary>
     public ModuleDslBuilder PartPath(string path, string type, string? displayName = null, Action<PartDslBuilder>? configure = null)
     {
