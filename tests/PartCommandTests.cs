@@ -18,7 +18,7 @@ public sealed class PartCommandTests : IDisposable
         EquipmentOperation.Reset();
         var lid = Part("lid", "plain");
         lid.Params["fail"] = "true";
-        var tree = Catalog().Build(PartFixtures.Equipment(Part("pump", "plain"), lid), Hardware(), new SimulatedCommService(), _recorder);
+        var tree = Catalog().Build(Options(Part("pump", "plain"), lid), Hardware(), new SimulatedCommService(), _recorder);
         _pump = tree.GetRequired<PlainPart>("pump");
         Lid = tree.GetRequired<PlainPart>("lid");
     }

@@ -88,7 +88,7 @@ internal static class PartFixtures
     public static PartDecl Part(string id, string type, params PartDecl[] children) =>
         new() { Id = id, Type = type, Parts = [.. children] };
 
-    public static EquipmentOptions Equipment(params PartDecl[] parts) => new()
+    public static EquipmentOptions Options(params PartDecl[] parts) => new()
     {
         Stations = [new StationOptions { Key = "Load", Modules = [new ModuleOptions { Key = "Chamber", Parts = [.. parts] }] }],
     };
@@ -108,7 +108,7 @@ internal static class PartFixtures
     };
 
     public static PartTree Build(PartTypeCatalog catalog, SimulatedIoCards hardware, params PartDecl[] parts) =>
-        catalog.Build(Equipment(parts), hardware, new SimulatedCommService());
+        catalog.Build(Options(parts), hardware, new SimulatedCommService());
 
     public static PartTree Build(params PartDecl[] parts) => Build(Catalog(), Hardware(), parts);
 }

@@ -86,7 +86,7 @@ public static class RecipeJson
                 {
                     throw;
                 }
-                catch (Exception ex) when (ex is InvalidCastException or FormatException or OverflowException)
+                catch (Exception ex) when (ex is InvalidCastException or FormatException or OverflowException or InvalidOperationException)
                 {
                     throw new JsonException($"配方字段 {Join(path, item.Key)} 的值或类型无效。", ex);
                 }
