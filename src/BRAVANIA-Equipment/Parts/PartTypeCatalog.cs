@@ -39,7 +39,7 @@ public sealed class PartTypeCatalog
         _tree?.Retire();
 
         var paths = equipment.EnumerateParts()
-            .ToDictionary(part => part.Declaration, part => part.Path, ReferenceEqualityComparer.Instance);
+            .ToDictionary(part => part.Declaration, part => part.Path);
         var roots = new List<PartBase>();
         foreach (var station in equipment.Stations)
             foreach (var module in station.Modules)
