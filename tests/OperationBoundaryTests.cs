@@ -57,6 +57,21 @@ public sealed class OperationBoundaryTests : IDisposable
         Assert.Equal("door", ex.Resource);
     }
 
+    [Fact]
+    public async Task A_task_that_outlives_its_operation_is_denied_and_claims_nothing()
+    {
+        EquipmentOperation.Install(new FakeAdjudicator());
+        var go = new TaskCompletionSource();
+        Task background;
+        using (EquipmentOperation.Begin(EquipmentOperationSource.Process, "left"))
+            background = Task.Run(async () => { await go.Task; EquipmentOperation.Check("shared.valve"); });
+        go.SetResult();
+
+        var ex = await Assert.ThrowsAsync<EquipmentOperationDeniedException>(() => background);
+        Assert.Equal(EquipmentOperationDeniedCodes.DeniedByControlAuthority, ex.Code);
+        Assert.Null(EquipmentOperation.OwnerOf("shared.valve"));
+    }
+
     [Theory]
     [InlineData("a", "a", true)]
     [InlineData("a", "b", false)]

@@ -133,6 +133,12 @@ public static class EquipmentOperation
         Adjudicate(operation.Owner, resource);
         lock (Sync)
         {
+            // 继承了环境操作的延续在该操作释放后到达：拒绝且不占用，否则资源将记在已结束的操作名下永不释放。
+            if (operation.Disposed)
+                throw new EquipmentOperationDeniedException(
+                    EquipmentOperationDeniedCodes.DeniedByControlAuthority,
+                    $"设备操作 {operation} 已结束，命令未下发。",
+                    resource);
             if (Busy.TryGetValue(resource, out var holder) && !ReferenceEquals(holder, operation))
                 throw new EquipmentOperationDeniedException(
                     EquipmentOperationDeniedCodes.EquipmentBusy,
