@@ -59,6 +59,8 @@ public sealed class SlotAndPortTests
         var single = Valve("single");
         single.Ports.RemoveAll(port => port.Key == "Reverse");
         var singleValve = Build(Catalog(), _hardware, single).GetRequired<ValvePart>("single");
+        ResourceSlots.Bind(valve.Open, new InterlockedCoil(_hardware.Do(Do0), _hardware.Do(Do1)), Do0);
+        ResourceSlots.Bind(valve.Reverse, new InterlockedCoil(_hardware.Do(Do1), _hardware.Do(Do0)), Do1);
 
         valve.Open.DriveDualCoil(valve.Reverse, forwardOn: false);
         Assert.Equal((false, true), (_hardware.Do(Do0).Read(), _hardware.Do(Do1).Read()));
@@ -74,13 +76,21 @@ public sealed class SlotAndPortTests
     {
         var forward = (ResourceSlot<IDigitalOutput>)ResourceSlots.Create(typeof(IDigitalOutput), "v.f", "f", "F");
         var reverse = (ResourceSlot<IDigitalOutput>)ResourceSlots.Create(typeof(IDigitalOutput), "v.r", "r", "R");
-        ResourceSlots.Bind(forward, _hardware.Do(Do0), Do0);
+        ResourceSlots.Bind(forward, new InterlockedCoil(_hardware.Do(Do0), _hardware.Do(Do1)), Do0);
 
         forward.DriveDualCoil(reverse, forwardOn: true);
         Assert.True(forward.Read());
-        ResourceSlots.Bind(reverse, _hardware.Do(Do1), Do1);
+        ResourceSlots.Bind(reverse, new InterlockedCoil(_hardware.Do(Do1), _hardware.Do(Do0)), Do1);
         forward.DriveDualCoil(reverse, forwardOn: false);
         Assert.Equal((false, true), (forward.Read(), reverse.Read()));
+    }
+
+    /// <summary>A coil whose hardware refuses to energise it while the other coil of its valve is on.</summary>
+    private sealed class InterlockedCoil(SimulatedDigitalOutput output, SimulatedDigitalOutput other) : IDigitalOutput
+    {
+        public string Name => output.Name;
+        public bool Set(bool value) => !(value && other.Read()) && output.Set(value);
+        public bool Read() => output.Read();
     }
 
     [Fact]

@@ -27,8 +27,8 @@ public static class PortOperations
     {
         if (reverse.IsBound)
         {
-            Set(forwardOn ? forward : reverse, true);
             Set(forwardOn ? reverse : forward, false);
+            Set(forwardOn ? forward : reverse, true);
             return;
         }
 

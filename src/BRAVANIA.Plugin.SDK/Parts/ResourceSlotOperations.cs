@@ -30,7 +30,7 @@ public static class ResourceSlotOperations
     }
 
     /// <summary>
-    /// 驱动双线圈换向点：反向点已绑定时一个置位、另一个清零，
+    /// 驱动双线圈换向点：反向点已绑定时先将另一个清零、再将一个置位，
     /// 未配置反向点时退化为单线圈驱动；前向点必须已绑定。
     /// </summary>
     /// <param name="forward">前向动作数字输出槽位。</param>
@@ -40,8 +40,8 @@ public static class ResourceSlotOperations
     {
         if (reverse.IsBound)
         {
-            (forwardOn ? forward : reverse).Set(true);
             (forwardOn ? reverse : forward).Set(false);
+            (forwardOn ? forward : reverse).Set(true);
         }
         else
         {
