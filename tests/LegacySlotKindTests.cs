@@ -17,10 +17,10 @@ public sealed class LegacySlotKindTests
     }
 
     [Fact]
-    public void Names_parse_without_case_and_the_old_alias_maps_to_its_new_member()
+    public void Names_parse_without_case_and_a_member_name_is_not_rewritten_by_the_alias()
     {
         Assert.Equal(ResourceKind.Flowmeter, FunctionalSlotKindCompat.ParseName(" flowmeter "));
-        Assert.Equal(ResourceKind.PressureGauge, FunctionalSlotKindCompat.ParseName("vacuumgauge"));
+        Assert.Equal(ResourceKind.VacuumGauge, FunctionalSlotKindCompat.ParseName("vacuumgauge"));
         Assert.Throws<System.Text.Json.JsonException>(() => FunctionalSlotKindCompat.ParseName("Laser"));
         Assert.Throws<System.Text.Json.JsonException>(() => FunctionalSlotKindCompat.ParseName("12"[..0]));
     }
@@ -54,7 +54,8 @@ public sealed class LegacySlotKindTests
     [Fact]
     public void System_text_json_converter_reads_names_numbers_and_null_and_writes_names()
     {
-        Assert.Equal(ResourceKind.PressureGauge, System.Text.Json.JsonSerializer.Deserialize<Slot>("{\"Kind\":\"VacuumGauge\"}")!.Kind);
+        var vacuum = System.Text.Json.JsonSerializer.Serialize(new Slot { Kind = ResourceKind.VacuumGauge });
+        Assert.Equal(ResourceKind.VacuumGauge, System.Text.Json.JsonSerializer.Deserialize<Slot>(vacuum)!.Kind);
         Assert.Equal(ResourceKind.Baraometer, System.Text.Json.JsonSerializer.Deserialize<Slot>("{\"Kind\":11}")!.Kind);
         Assert.Equal(ResourceKind.AxisMotion, System.Text.Json.JsonSerializer.Deserialize<Slot>("{\"Kind\":null}")!.Kind);
         Assert.Equal("{\"Kind\":\"Flowmeter\"}", System.Text.Json.JsonSerializer.Serialize(new Slot { Kind = ResourceKind.Flowmeter }));

@@ -39,13 +39,13 @@ public static class FunctionalSlotKindCompat
         };
 
     /// <summary>
-    /// 按旧枚举成员名解析（<c>AxisMotion</c>/<c>PressureGauge</c>…及别名 VacuumGauge）。
+    /// 按旧枚举成员名解析（<c>AxisMotion</c>/<c>PressureGauge</c>/<c>VacuumGauge</c>…）；别名只用于非成员名，成员名不被别名改写。
     /// </summary>
     public static ResourceKind ParseName(string name)
     {
         if (!string.IsNullOrWhiteSpace(name))
         {
-            if (LegacyNames.TryGetValue(name.Trim(), out var aliasKind))
+            if (LegacyNames.TryGetValue(name.Trim(), out var aliasKind) && !Enum.TryParse<ResourceKind>(name.Trim(), ignoreCase: true, out _))
             {
                 return aliasKind;
             }
