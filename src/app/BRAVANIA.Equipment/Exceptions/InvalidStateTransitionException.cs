@@ -3,7 +3,7 @@ using System;
 namespace BRAVANIA.Equipment.Exceptions;
 
 /// <summary>
-/// 需求 R3 / T3.1：当设备在当前状态下收到不被允许的触发器时抛出。
+/// 当设备在当前状态下收到不被允许的触发器时抛出。
 /// <para>
 /// 比起早期版本中使用 <see cref="System.InvalidOperationException"/> 携带英文消息的实现，
 /// 这个类型化异常让状态机、Web/WPF/Serial 命令编排层能够精准捕获
