@@ -229,7 +229,7 @@ public abstract class PartBase : IPart, IEquipmentActionHost
 
     protected EqpCommandResult HandleException(Exception ex, string faultCode) => ex switch
     {
-        SafetyViolationException safe => EqpCommandResult.Rejected(Path, "DeniedBySafetyViolation", safe.Message),
+        SafetyViolationException violation => EqpCommandResult.Rejected(Path, "DeniedBySafetyViolation", violation.Message),
         OperationCanceledException => EqpCommandResult.Cancelled(Path, "操作已取消"),
         InvalidOperationException fault => EqpCommandResult.Faulted(Path, faultCode, fault.Message, fault),
         _ => EqpCommandResult.Faulted(Path, faultCode, ex.Message, ex),

@@ -100,13 +100,13 @@ public abstract class MachineHardwareDef
         foreach (var d in Do) dict[$"IO:DO:{d.Key}"] = d.Channel;
         foreach (var a in Ai) dict[$"IO:AI:{a.Key}"] = a.Channel;
         foreach (var a in Ao) dict[$"IO:AO:{a.Key}"] = a.Channel;
-        foreach (var id in Axes)
+        foreach (var axis in Axes)
         {
-            dict[$"Axis:{id.Key}:Index"] = id.Index; dict[$"Axis:{id.Key}:Name"] = id.Name; dict[$"Axis:{id.Key}:PulsePerMm"] = id.PulsePerMm;
-            if (id.LeadMm > 0) dict[$"Axis:{id.Key}:Lead"] = id.LeadMm;
-            if (id.MicroStep > 0) dict[$"Axis:{id.Key}:MicroStep"] = id.MicroStep;
-            if (id.HomeMode >= 0) dict[$"Axis:{id.Key}:HomeMode"] = id.HomeMode;
-            if (id.HomeDirection >= 0) dict[$"Axis:{id.Key}:HomeDirection"] = id.HomeDirection;
+            dict[$"Axis:{axis.Key}:Index"] = axis.Index; dict[$"Axis:{axis.Key}:Name"] = axis.Name; dict[$"Axis:{axis.Key}:PulsePerMm"] = axis.PulsePerMm;
+            if (axis.LeadMm > 0) dict[$"Axis:{axis.Key}:Lead"] = axis.LeadMm;
+            if (axis.MicroStep > 0) dict[$"Axis:{axis.Key}:MicroStep"] = axis.MicroStep;
+            if (axis.HomeMode >= 0) dict[$"Axis:{axis.Key}:HomeMode"] = axis.HomeMode;
+            if (axis.HomeDirection >= 0) dict[$"Axis:{axis.Key}:HomeDirection"] = axis.HomeDirection;
         }
         foreach (var t in Tcps) dict[$"Comm:TCP:{t.Key}"] = t.Address;
         return dict;
