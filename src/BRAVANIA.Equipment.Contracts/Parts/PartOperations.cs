@@ -19,7 +19,7 @@ public static class PartOperations
     public static ValueTask<EqpCommandResult> Run(
         this PartBase part, string faultCode, CancellationToken cancellationToken,
         Func<CancellationToken, ValueTask<EqpCommandResult>> work)
-        => part.Run("operation", faultCode, cancellationToken, work);
+        => part.Run(Maintenance.PartUsageCounterProfile.DefaultOperationKey, faultCode, cancellationToken, work);
 
     /// <summary>如实执行动作并在成功时按 operationKey 记录使用次数（无 UsageRecorder 则跳过）。均存在——业务操控的强制门。</summary>
     public static async ValueTask<EqpCommandResult> Run(

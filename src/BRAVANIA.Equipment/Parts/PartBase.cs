@@ -165,7 +165,7 @@ public abstract class PartBase : IPart, IEquipmentActionHost
     private volatile EquipmentActionSet _actions = EquipmentActionSet.Empty;
     private static readonly IReadOnlyList<Maintenance.PartUsageCounterProfile> DefaultUsageCounters =
         [new Maintenance.PartUsageCounterProfile(
-            "operation", "动作次数", 1_000_000, "maintenanceDueCount", 0.8)];
+            Maintenance.PartUsageCounterProfile.DefaultOperationKey, "动作次数", 1_000_000, "maintenanceDueCount", 0.8)];
     public virtual IReadOnlyList<Maintenance.PartUsageCounterProfile> UsageCounters =>
         DefaultUsageCounters;
     public string Reference => Path;
@@ -179,7 +179,7 @@ public abstract class PartBase : IPart, IEquipmentActionHost
     }
     public string? OwningStationKey { get; internal set; }
 
-    protected void RecordUsage(string operationKey = "operation")
+    protected void RecordUsage(string operationKey = Maintenance.PartUsageCounterProfile.DefaultOperationKey)
     {
         if (!string.IsNullOrWhiteSpace(operationKey))
             UsageRecorder?.TryIncrement(Path, operationKey, 1);
@@ -195,7 +195,7 @@ public abstract class PartBase : IPart, IEquipmentActionHost
         string faultCode,
         CancellationToken cancellationToken,
         Func<CancellationToken, ValueTask<EqpCommandResult>> work,
-        string operationKey = "operation")
+        string operationKey = Maintenance.PartUsageCounterProfile.DefaultOperationKey)
     {
         ArgumentNullException.ThrowIfNull(work);
         if (cancellationToken.IsCancellationRequested)
@@ -208,7 +208,7 @@ public abstract class PartBase : IPart, IEquipmentActionHost
         {
             if (Interlocked.CompareExchange(ref _commandActive, 1, 0) != 0)
                 return EqpCommandResult.Rejected(
-                    Path, "EquipmentBusy",
+                    Path, EquipmentActionCodes.EquipmentBusy,
                     $"部件 {Path} 已有命令在执行，本次命令未下发。");
         }
         try
@@ -229,7 +229,7 @@ public abstract class PartBase : IPart, IEquipmentActionHost
 
     protected EqpCommandResult HandleException(Exception ex, string faultCode) => ex switch
     {
-        SafetyViolationException violation => EqpCommandResult.Rejected(Path, "DeniedBySafetyViolation", violation.Message),
+        SafetyViolationException violation => EqpCommandResult.Rejected(Path, EquipmentActionCodes.DeniedBySafetyViolation, violation.Message),
         OperationCanceledException => EqpCommandResult.Cancelled(Path, "操作已取消"),
         InvalidOperationException fault => EqpCommandResult.Faulted(Path, faultCode, fault.Message, fault),
         _ => EqpCommandResult.Faulted(Path, faultCode, ex.Message, ex),
