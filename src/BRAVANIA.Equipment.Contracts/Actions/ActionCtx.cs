@@ -24,8 +24,7 @@ public sealed record ActionCtx(string Owner)
     /// <returns>找到非空修订标识时返回 true。</returns>
     public bool TryGetPointRevision(Guid pointId, out Guid revisionId)
     {
-        var revision = PointRevision?.Invoke(pointId) ?? Guid.Empty;
-        revisionId = revision;
-        return revision != Guid.Empty;
+        revisionId = PointRevision?.Invoke(pointId) ?? Guid.Empty;
+        return revisionId != Guid.Empty;
     }
 }

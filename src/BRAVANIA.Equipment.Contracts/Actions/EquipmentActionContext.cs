@@ -51,8 +51,7 @@ public sealed record EquipmentActionContext
     /// <returns><c>true</c> when a non-empty revision was resolved.</returns>
     public bool TryGetPointRevision(Guid pointId, out Guid revisionId)
     {
-        Guid resolvedRevisionId = PointRevisionResolver?.Invoke(pointId) ?? Guid.Empty;
-        revisionId = resolvedRevisionId;
-        return resolvedRevisionId != Guid.Empty;
+        revisionId = PointRevisionResolver?.Invoke(pointId) ?? Guid.Empty;
+        return revisionId != Guid.Empty;
     }
 }
