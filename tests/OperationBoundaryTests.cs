@@ -74,6 +74,7 @@ public sealed class OperationBoundaryTests : IDisposable
 
     [Theory]
     [InlineData("a", "a", true)]
+    [InlineData("a", "A", true)]
     [InlineData("a", "b", false)]
     [InlineData(null, "b", true)]
     [InlineData("a", null, true)]

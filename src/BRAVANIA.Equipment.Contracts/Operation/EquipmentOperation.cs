@@ -165,7 +165,7 @@ public static class EquipmentOperation
         adjudicator.Adjudicate(owner, resource);
     }
 
-    private static bool Conflicts(string? left, string? right) => left is null || right is null || left == right;
+    private static bool Conflicts(string? left, string? right) => left is null || right is null || string.Equals(left, right, StringComparison.OrdinalIgnoreCase);
 
     private static void Release(OperationScope operation)
     {
