@@ -161,6 +161,10 @@ public sealed class SlotAndPortTests
 
         Assert.Contains("不匹配", Assert.Throws<InvalidOperationException>(() => slot.Require("Set")).Message);
         ResourceSlots.MarkUnbound(slot, "removed");
-        Assert.Equal((false, "removed", null), (slot.IsBound, slot.UnboundReason, slot.TryGet()));
+        Assert.Equal((false, "removed", null, ""), (slot.IsBound, slot.UnboundReason, slot.TryGet(), slot.BoundResourceKey));
+
+        var valve = BuildValve(Valve());
+        ResourceSlots.MarkUnbound(valve.Open, "removed");
+        Assert.Equal((false, "removed", ""), (valve.Open.IsBound, valve.Open.UnboundReason, valve.Open.BoundResourceKey));
     }
 }

@@ -66,6 +66,7 @@ public sealed class Port<TKind> : IPortAccess, ISlotAccess where TKind : IEndpoi
         Endpoint = null;
         IsBound = false;
         UnboundReason = reason;
+        BoundResourceKey = string.Empty;
     }
 
     /// <summary>取得端点并执行类型守卫；端口未绑定或类型不匹配时拒绝执行。</summary>

@@ -90,6 +90,7 @@ public sealed class ResourceSlot<T> : ISlotAccess
         Endpoint = null;
         IsBound = false;
         UnboundReason = reason;
+        BoundResourceKey = string.Empty;
     }
 
     /// <summary>
